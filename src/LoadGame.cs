@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class LoadGame : MonoBehaviour {
+	void Start () {
+		Invoke("Load", 0.5f);
+	}
+	
+	void Load () {
+		Application.LoadLevel("Game");
+	}
+}

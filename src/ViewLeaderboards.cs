@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ViewLeaderboards : View
+{
+	protected override void DoInitializeView() {}
+}
