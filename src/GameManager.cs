@@ -107,6 +107,7 @@ public class GameManager : MonoBehaviour {
 		} else {
 			score += (points * multiplier * combo);
 			combo++;
+			onNewCombo(combo);
 		}
 		
 		UpdateScoreBar();

@@ -27,7 +27,7 @@ public class HighscoreTable : MonoBehaviour
 	private string lastKey = String.Empty;
 	private string noConnectionTable = "\n\nSorry, server does not respond.\n Slider will try again later.\n Thanks for playing!";
 	
-	private string serverURL = "http://leaderboards.brividor.com";
+	public string serverURL = "http://leaderboards.brividor.com";
 
 	private static HighscoreTable sInstance = null;
 	

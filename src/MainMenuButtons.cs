@@ -19,7 +19,7 @@ public class MainMenuButtons : Buttons
 		{
 			case actions.Engage:
 				menuManager.SendMessage("Message_ChangeToView", 2);
-				StartCoroutine(GameManager.Instance.Engage());
+				Application.LoadLevel("Game");
 				break;
 			case actions.OnlineRecords:
 				Application.LoadLevel("OnlineScores");
