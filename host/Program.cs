@@ -35,7 +35,7 @@ public static class Shell {
 				case "wait": Engine.Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
 				case "click": Click(rest); break;
 				case "drag": Drag(rest.Split(' ')); break;
-				case "key": Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest)); Engine.Step(); break;
+				case "key": Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest)); Engine.Run(0.1f); break;
 				case "type": Type(rest); break;
 				case "show": Show(); break;
 				case "quit": Engine.quit = true; break;

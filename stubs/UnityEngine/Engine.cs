@@ -81,7 +81,6 @@ namespace UnityEngine {
 			invokes.Clear();
 			pendingDestroy.Clear();
 			Physics.overlaps.Clear();
-			Time.timeScale = 1;
 			building = true;
 			try {
 				scenes[name]();
