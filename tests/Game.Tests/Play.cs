@@ -55,6 +55,29 @@ public class Play {
 		return port;
 	}
 
+	// A route of free cells (no enemy, none avoided) between two cells, as drag takes it.
+	public static string Route(int fromX, int fromY, int toX, int toY, int avoidX, int avoidY) {
+		Dictionary<int, int> previous = new Dictionary<int, int> { { fromX * 100 + fromY, -1 } };
+		Queue<int> queue = new Queue<int>(new[] { fromX * 100 + fromY });
+		while (queue.Count > 0) {
+			int at = queue.Dequeue();
+			foreach (int next in new[] { at + 100, at - 100, at + 1, at - 1 }) {
+				int x = next / 100, y = next % 100;
+				if (x < 0 || y < 0 || x >= Grid.Instance.width || y >= Grid.Instance.height || previous.ContainsKey(next) || x == avoidX && y == avoidY
+					|| Grid.Instance.getCell(x, y).GetComponentInChildren<Enemy>() != null) {
+					continue;
+				}
+				previous[next] = at;
+				queue.Enqueue(next);
+			}
+		}
+		List<string> route = new List<string>();
+		for (int at = toX * 100 + toY; at != -1; at = previous[at]) {
+			route.Insert(0, at / 100 + "," + at % 100);
+		}
+		return string.Join(" ", route);
+	}
+
 	// Seed 1 puts the ship on 2,2 and the first wave on 2,4, 0,2 and 4,2; this route smashes all three.
 	public const string WaveRoute = "drag 2,2 3,2 4,2 4,3 4,4 3,4 2,4 1,4 0,4 0,3 0,2";
 }
