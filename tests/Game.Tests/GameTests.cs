@@ -14,6 +14,14 @@ public class GameTests {
 		return powerUp;
 	}
 
+	static GameObject EnemyAt(GameObject prefab, int x, int y) {
+		GameObject cell = Grid.Instance.getCellInDistance(Play.Cell(x, y), 0.1f, true);
+		Cell cellScript = cell.GetComponent<Cell>();
+		GameObject container = (GameObject)Object.Instantiate(prefab);
+		container.GetComponentInChildren<Enemy>().Initialize(cell, cellScript.gridPosition, 3, cellScript);
+		return container;
+	}
+
 	[Fact]
 	public void GameStartsWithTheGridFallingInTheShipOnTheCentralCellAndColumnsOnTheBeat() {
 		Play play = new Play("Game");
@@ -84,10 +92,7 @@ public class GameTests {
 	public void AShieldCrashesTheShipBack() {
 		Play play = new Play("Game");
 		play.Do("wait 4");
-		GameObject cell = Grid.Instance.getCellInDistance(Play.Cell(3, 1), 0.1f, true);
-		Cell cellScript = cell.GetComponent<Cell>();
-		GameObject container = (GameObject)Object.Instantiate(OverMind.Instance.basicPewPrefab);
-		container.GetComponentInChildren<Enemy>().Initialize(cell, cellScript.gridPosition, 3, cellScript);
+		GameObject container = EnemyAt(OverMind.Instance.basicPewPrefab, 3, 1);
 		play.Do("wait 0.5");
 		Vector3 side = container.transform.Find("Shield").rotation * Vector3.right;
 		play.Do("drag " + Play.Route(2, 2, 3 + Mathf.RoundToInt(side.x), 1 + Mathf.RoundToInt(side.y), 3, 1) + " 3,1", "wait 2");
@@ -141,6 +146,22 @@ public class GameTests {
 		play.Do("wait 1");
 		Assert.Equal(rest, Camera.main.transform.position);
 		Assert.Null(Grid.Instance.getCell(0, 2).GetComponentInChildren<Enemy>());
+	}
+
+	[Fact]
+	public void LaserRocketAreaAndBeamEnemiesActOnTheirColumnAndHurtTheShip() {
+		string[] kinds = { "basicPewPrefab", "rocketLauncherPrefab", "aoeDamagePrefab", "lineBarrierPrefab" };
+		int[][] cells = { new[] { 2, 0 }, new[] { 0, 0 }, new[] { 3, 2 }, new[] { 2, 3 } };
+		for (int i = 0; i < kinds.Length; i++) {
+			Play play = new Play("Game");
+			play.Do("wait 4");
+			GameObject prefab = (GameObject)typeof(OverMind).GetField(kinds[i]).GetValue(OverMind.Instance);
+			EnemyAt(prefab, cells[i][0], cells[i][1]);
+			for (int frame = 0; frame < 60 * 20 && Player.Instance.HP == 3; frame++) {
+				Engine.Step();
+			}
+			Assert.True(Player.Instance.HP < 3, kinds[i]);
+		}
 	}
 
 	[Fact]
