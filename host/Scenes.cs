@@ -42,6 +42,16 @@ public static class Scenes {
 
 	static void Sphere(GameObject go, float radius) { Add<SphereCollider>(go).radius = radius; }
 
+	// A sprite with a trigger sphere: the ship, an enemy, a title letter or a power-up.
+	static GameObject Body(string name, Transform parent, string tag, string layer) {
+		GameObject go = Make(name, parent);
+		go.tag = tag;
+		go.layer = Layer(layer);
+		Add<SpriteRenderer>(go);
+		Sphere(go, 0.3f);
+		return go;
+	}
+
 	static void Box(GameObject go, Vector3 size, Vector3 center = default(Vector3)) {
 		BoxCollider box = Add<BoxCollider>(go);
 		box.size = size;
@@ -145,11 +155,7 @@ public static class Scenes {
 	}
 
 	static void MakePlayer() {
-		GameObject go = Make("Player");
-		go.tag = "Player";
-		go.layer = Layer("Player");
-		Add<SpriteRenderer>(go);
-		Sphere(go, 0.3f);
+		GameObject go = Body("Player", null, "Player", "Player");
 		GameObject shield = Make("shield", go.transform);
 		Add<SpriteRenderer>(shield);
 		Add<SparkleComponent>(shield);
@@ -188,11 +194,7 @@ public static class Scenes {
 		MakePlayer();
 
 		GameObject letter = Make("Letter");
-		GameObject body = Make("titleEnemy", letter.transform);
-		body.tag = "Enemy";
-		body.layer = Layer("Targets");
-		Add<SpriteRenderer>(body);
-		Sphere(body, 0.3f);
+		GameObject body = Body("titleEnemy", letter.transform, "Enemy", "Targets");
 		TitleEnemy titleEnemy = Add<TitleEnemy>(body);
 		titleEnemy.visualState = new Sprite[0];
 		titleEnemy.growCurve = Curve();
@@ -218,11 +220,7 @@ public static class Scenes {
 	// A container with the enemy (tag Enemy) and its shield; every child of a container has a collider.
 	static T MakeEnemy<T>(string name, string shield, out GameObject container) where T : Enemy {
 		container = Make(name);
-		GameObject body = Make("enemy", container.transform);
-		body.tag = "Enemy";
-		body.layer = Layer("Targets");
-		Add<SpriteRenderer>(body);
-		Sphere(body, 0.3f);
+		GameObject body = Body("enemy", container.transform, "Enemy", "Targets");
 		if (shield != null) {
 			GameObject wall = Make(shield, container.transform);
 			wall.tag = "Wall";
@@ -264,11 +262,7 @@ public static class Scenes {
 		Add<ParticleSystem>(Make("sparks", barrier.transform));
 		overMind.lineBarrierPrefab = Prefab(container);
 
-		GameObject powerUp = Make("PowerUp");
-		powerUp.tag = "PowerUp";
-		powerUp.layer = Layer("Targets");
-		Add<SpriteRenderer>(powerUp);
-		Sphere(powerUp, 0.3f);
+		GameObject powerUp = Body("PowerUp", null, "PowerUp", "Targets");
 		GameObject timer = Make("timer", powerUp.transform);
 		PowerUp script = Add<PowerUp>(powerUp);
 		script.visualState = new Sprite[0];
