@@ -456,7 +456,7 @@ namespace UnityEngine {
 		public static float timeSinceLevelLoad { get { return time - levelStart; } }
 	}
 
-	public enum KeyCode { None, Escape, R, Space, Return }
+	public enum KeyCode { None, Escape, R }
 
 	public static class Input {
 		internal static bool mouse, prevMouse;

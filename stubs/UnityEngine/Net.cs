@@ -25,7 +25,6 @@ namespace UnityEngine {
 			request = client.PostAsync(url, new FormUrlEncodedContent(form.fields));
 		}
 
-		public bool isDone { get { return request.IsCompleted; } }
 		public string error { get { Wait(); return failure; } }
 		public string text { get { Wait(); return body ?? ""; } }
 
