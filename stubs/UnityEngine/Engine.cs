@@ -212,12 +212,12 @@ namespace UnityEngine {
 			}
 			foreach (GameObject g in tree) {
 				if (active) {
-					Wake(g);
-					foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().ToList()) {
-						if (b.enabled && b.awoken) {
+					foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().Where(m => m.awoken).ToList()) {
+						if (b.enabled) {
 							Call(b, "OnEnable", null, false);
 						}
 					}
+					Wake(g);
 				} else {
 					foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().ToList()) {
 						if (b.enabled && b.awoken) {
