@@ -117,7 +117,7 @@ public static class Shell {
 				+ " hp " + Player.Instance.HP + " level " + OverMind.Instance.currentLevel);
 		}
 		Grid grid = Object.FindObjectOfType(typeof(Grid)) as Grid;
-		if (grid == null || grid.centralCell == null) {
+		if (grid == null || grid.centralCell == null || grid.transform.Cast<Transform>().Count(t => t.GetComponent<Cell>() != null) < grid.width * grid.height) {
 			return;
 		}
 		Player player = Object.FindObjectOfType(typeof(Player)) as Player;

@@ -70,7 +70,7 @@ public class GameTests {
 	[Fact]
 	public void SmashingTheWaveScoresByComboRaisesTheMultiplierAndLevelsUp() {
 		Play play = new Play("Game");
-		play.Do("wait 4", Play.WaveRoute, "wait 3");
+		Assert.DoesNotContain("host: cannot", play.Do("wait 4", Play.WaveRoute, "wait 1.7", "show", "wait 1.3"));
 		GameManager game = GameManager.Instance;
 		Assert.Equal(1 + 2 + 3, game.score);
 		Assert.Equal(3, game.multiplier);
