@@ -49,7 +49,8 @@ public class Bullet : MonoBehaviour {
 
     void Message_SetTarget (Transform t) {
         if(followingTarget){
-            onBulletDestroyed(transform.position, color);
+            if(onBulletDestroyed != null)
+                onBulletDestroyed(transform.position, color);
             reactivate = true;
         }else{
             StartCoroutine(Rocket(t));

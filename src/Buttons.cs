@@ -50,7 +50,7 @@ public class Buttons : MonoBehaviour
 		{
 			Debug.Log("MenuManager not found");
 		}
-		menuManager = trans.gameObject;
+		menuManager = (trans != null) ? trans.gameObject : null;
 
 		lastTimeStamp = Time.realtimeSinceStartup;
 		

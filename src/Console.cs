@@ -184,8 +184,10 @@ public class Console : MonoBehaviour
 
 	void Update()
 	{
+#if UNITY_EDITOR
 		if(Input.GetKeyDown(KeyCode.R))
 			AddEntry("TEST");
+#endif
 	}
 	
    	IEnumerator ShowEntry() 
@@ -197,6 +199,7 @@ public class Console : MonoBehaviour
         while (queue.Count > 0)
         {
             float elapsedTime = 0f;
+            t = 0;
 
             entries[index].GetComponent<TextMesh>().text = queue.Dequeue();
             while (elapsedTime < animationTime)

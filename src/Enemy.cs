@@ -129,7 +129,7 @@ public class Enemy : Target {
 			Debug.Log("Puntuacion sin definir");
 		}
 
-		onEnemySmashed(OverMind.Instance.currentLevel, placedCell, action, false, myColor);
+		onEnemySmashed(points, placedCell, action, false, myColor);
 		Destroy(transform.parent.gameObject);
 	}
 

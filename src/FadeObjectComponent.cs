@@ -45,6 +45,12 @@ public class FadeObjectComponent : MonoBehaviour
 		}
 	}
 
+	// Disabling stops DoFade, so the next Fade starts a new one.
+	void OnDisable()
+	{
+		fading = false;
+	}
+
 	public void SetAlpha(float alpha)
 	{
 		spriteRenderer = GetComponent<SpriteRenderer>();

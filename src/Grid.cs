@@ -173,9 +173,9 @@ public class Grid : MonoBehaviour {
 		}
 		
 		if (near) {
-			freeCells.Sort((x, y) => { return (x.transform.position - origin.transform.position).magnitude < (y.transform.position - origin.transform.position).magnitude ? -1 : 1; });
+			freeCells.Sort((x, y) => { return (x.transform.position - origin.transform.position).magnitude.CompareTo((y.transform.position - origin.transform.position).magnitude); });
 		} else {
-			freeCells.Sort((x, y) => { return (x.transform.position - origin.transform.position).magnitude < (y.transform.position - origin.transform.position).magnitude ? 1 : -1; });
+			freeCells.Sort((x, y) => { return (y.transform.position - origin.transform.position).magnitude.CompareTo((x.transform.position - origin.transform.position).magnitude); });
 		}
 		
 		GameObject rGO = freeCells[0].gameObject;
@@ -194,9 +194,9 @@ public class Grid : MonoBehaviour {
 		}
 		
 		if (near) {
-			freeCells.Sort((x, y) => { return (x.transform.position - origin).magnitude < (y.transform.position - origin).magnitude ? -1 : 1; });
+			freeCells.Sort((x, y) => { return (x.transform.position - origin).magnitude.CompareTo((y.transform.position - origin).magnitude); });
 		} else {
-			freeCells.Sort((x, y) => { return (x.transform.position - origin).magnitude < (y.transform.position - origin).magnitude ? 1 : -1; });
+			freeCells.Sort((x, y) => { return (y.transform.position - origin).magnitude.CompareTo((x.transform.position - origin).magnitude); });
 		}
 		
 		GameObject rGO = freeCells[0].gameObject;

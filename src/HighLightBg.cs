@@ -27,6 +27,8 @@ public class HighlightBg : MonoBehaviour
 	void OnDisable()
 	{
 		GameManager.onNewCombo -= HighLight;
+		// Disabling stops the flash coroutine, so the next combo starts a new one.
+		highlighting = false;
 	}
 
 	public void HighLight(int n)

@@ -174,7 +174,7 @@ public class HighscoreTable : MonoBehaviour
 	{
 		UpdateLocalHighscore(nickname, score);
 		
-		string json = "{\"nickname\": \"" + nickname +"\", \"score\": " + score + " }";
+		string json = "{\"nickname\": \"" + nickname.Replace("\\", "\\\\").Replace("\"", "\\\"") +"\", \"score\": " + score + " }";
 		string encryptedString = Encrypt(json, secretString, false);
 		string url = serverURL + "/score/submit/" + gameId;
 

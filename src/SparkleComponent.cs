@@ -81,7 +81,7 @@ public class SparkleComponent : MonoBehaviour
 		}
 		else
 		{
-			t.renderer.material.SetColor("_Color", new Color(renderer.material.color.r, renderer.material.color.g, renderer.material.color.b, alpha));		
+			t.renderer.material.SetColor("_Color", new Color(t.renderer.material.color.r, t.renderer.material.color.g, t.renderer.material.color.b, alpha));		
 		}
 	}
 

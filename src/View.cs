@@ -21,7 +21,7 @@ public class View : MonoBehaviour
 		{
 			Debug.Log("MenuManager not found");
 		}
-		menuManager = trans.gameObject.GetComponent<MenuManager>();
+		menuManager = (trans != null) ? trans.gameObject.GetComponent<MenuManager>() : null;
 	}
 	
 	private void Message_ViewIn()

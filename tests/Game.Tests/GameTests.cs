@@ -38,6 +38,8 @@ public class GameTests {
 			play.Do("wait 2.4");
 			Assert.Equal(beats + 3, columns.Count);
 			Assert.Equal(Enumerable.Range(0, columns.Count).Select(i => i % 5), columns);
+			GameObject far = Grid.Instance.getCellInDistance(Grid.Instance.centralCell, 0, false);
+			Assert.Equal(Mathf.Sqrt(8), (far.transform.position - Grid.Instance.centralCell.transform.position).magnitude, 3);
 		} finally {
 			OverMind.onActivateColumn -= record;
 		}
@@ -72,7 +74,7 @@ public class GameTests {
 		Play play = new Play("Game");
 		Assert.DoesNotContain("host: cannot", play.Do("wait 4", Play.WaveRoute, "wait 1.7", "show", "wait 1.3"));
 		GameManager game = GameManager.Instance;
-		Assert.Equal(1 + 2 + 3, game.score);
+		Assert.Equal(5 * (1 + 2 + 3), game.score);
 		Assert.Equal(3, game.multiplier);
 		Assert.Equal(2, OverMind.Instance.currentLevel);
 		Assert.Equal(6, Grid.Instance.width);

@@ -27,13 +27,13 @@ public class ScoresTests {
 			play.Do("wait 5");
 			Assert.Contains("scene: OnlineScores", play.lines);
 			Assert.Contains("keyboard: Enter your name!", play.lines);
-			Assert.Contains("text: 0000006", play.Do("show"));
+			Assert.Contains("text: 0000030", play.Do("show"));
 			Assert.Contains("keyboard: Enter your name!", play.Do("type  "));
 			string table = play.Do("type Ann", "click Submit", "show");
-			Assert.Contains("text: Ann - 6 | " + string.Concat(Enumerable.Repeat("Noone 1000 | ", 9)), table);
-			Assert.Contains("\"Highscore\":\"i:6\"", File.ReadAllText(play.prefs));
+			Assert.Contains("text: Ann - 30 | " + string.Concat(Enumerable.Repeat("Noone 1000 | ", 9)), table);
+			Assert.Contains("\"Highscore\":\"i:30\"", File.ReadAllText(play.prefs));
 			play.Do("click Back", "wait 2");
-			Assert.Contains("text: Ann - 0000006", play.Do("show"));
+			Assert.Contains("text: Ann - 0000030", play.Do("show"));
 		} finally {
 			server.Stop();
 		}
