@@ -6,7 +6,7 @@ public class AoEField : MonoBehaviour {
 	public enum aoeEffects {damage,explosion};
 	public aoeEffects aoeEffect;
 	private EffectEntity effect;
-	private bool bussy;
+	private bool busy;
 	
 	// Use this for initialization
 	void Awake () {
@@ -27,8 +27,8 @@ public class AoEField : MonoBehaviour {
 	}	
 
 	void Animate() {
-		if (!bussy) {
-			bussy = true;
+		if (!busy) {
+			busy = true;
 			switch(aoeEffect) {
 				case aoeEffects.damage :
 					StartCoroutine(AoEAnimation());
@@ -74,6 +74,6 @@ public class AoEField : MonoBehaviour {
 			yield return 0;
 		}
 		transform.localScale = Vector3.zero;
-		bussy = false;
+		busy = false;
 	}
 }

@@ -272,8 +272,8 @@ public class Cell : MonoBehaviour
 
     void onBombActivated(Vector3 pos)
     {
-        var explosion = (pos - transform.position).magnitude*0.25f;
-        Invoke("BombExplosion", explosion);
+        var delay = (pos - transform.position).magnitude*0.25f;
+        Invoke("BombExplosion", delay);
     }
 
     void BombExplosion()

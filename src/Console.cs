@@ -23,7 +23,7 @@ public class Console : MonoBehaviour
 
     //Cola de estados que salen por consola y otras variables 
     Queue<string> queue;
-	private bool bussy;
+	private bool busy;
 	int index;
 	int logLength;
 
@@ -174,9 +174,9 @@ public class Console : MonoBehaviour
 	{
 		queue.Enqueue(text);
 
-		if(!bussy)
+		if(!busy)
 		{
-			bussy=true;
+			busy=true;
 
 			StartCoroutine(ShowEntry());
 		}
@@ -219,7 +219,7 @@ public class Console : MonoBehaviour
             index = (index - 1) < 0 ? 4 : index - 1;
             logLength = (logLength < 3) ? logLength + 1 : logLength;
         }
-		bussy=false;
+		busy=false;
    
 	}
 

@@ -98,7 +98,7 @@ public class GameEntity : MonoBehaviour {
 		return false;
 	}
 	
-	protected IEnumerator LinnearScale () {
+	protected IEnumerator LinearScale () {
 		float animationTime = 0.15f;
 		float elapsedTime = 0f;
 		

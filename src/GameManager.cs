@@ -113,7 +113,7 @@ public class GameManager : MonoBehaviour {
 		UpdateScoreBar();
 	}
 	
-	void HandleonPowerUpTaken (GameObject placedCell, PowerUp.PowerupKind powUpColor) {
+	void HandleonPowerUpTaken (GameObject placedCell, PowerUp.PowerupKind kind) {
 		score += 100 * OverMind.Instance.currentLevel;
 		UpdateScoreBar();
 	}

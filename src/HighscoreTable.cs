@@ -24,7 +24,7 @@ public class HighscoreTable : MonoBehaviour
 	private int newHighscore;
 	private string currentNickname;
 	private string newNickname = String.Empty;
-	private string lastKey = String.Empty;
+	private string lastIV = String.Empty;
 	private string noConnectionTable = "\n\nSorry, server does not respond.\n Slider will try again later.\n Thanks for playing!";
 	
 	public string serverURL = "http://leaderboards.brividor.com";
@@ -180,7 +180,7 @@ public class HighscoreTable : MonoBehaviour
 
 		WWWForm form = new WWWForm();
 		form.AddField("score", encryptedString);
-		form.AddField("iv", lastKey);
+		form.AddField("iv", lastIV);
 		WWW www = new WWW(url, form);
 		StartCoroutine(WaitForSubmitScoreResponse(www));
 	}
@@ -223,7 +223,7 @@ public class HighscoreTable : MonoBehaviour
 
         TripleDESCryptoServiceProvider tdes = new TripleDESCryptoServiceProvider();
         tdes.Key = keyArray;
-        lastKey = Convert.ToBase64String(tdes.IV);
+        lastIV = Convert.ToBase64String(tdes.IV);
 
         ICryptoTransform cTransform = tdes.CreateEncryptor();
 

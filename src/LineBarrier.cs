@@ -10,7 +10,7 @@ public class LineBarrier : Enemy {
 	private float laserWidth = .05f;
 	private float rotateSpeed = 25.0f;
 	private bool activated;
-	private bool bussy;
+	private bool busy;
 	public GameObject laser;
 	private ParticleSystem sparks;
 
@@ -48,12 +48,12 @@ public class LineBarrier : Enemy {
 			transform.rotation = transform.rotation * Quaternion.AngleAxis(rotateSpeed * Time.deltaTime, Vector3.forward);
 			ray.direction = transform.up.normalized;
 			laser.transform.localScale = new Vector3 (laserSize * laserWidth, laserSize, laserSize); 
-			if (activated && !bussy) {
+			if (activated && !busy) {
 				elapsedTime = (elapsedTime + Time.deltaTime * 30 ) % 360;
 				laserWidth = 1.0f - Mathf.Sin(elapsedTime) * .05f;
 				RaycastHit hit;
 				if (laserSize > 0 && Physics.Raycast(ray, out hit, laserSize, playerLayer)) {
-					bussy = true;
+					busy = true;
 					laserSize = (transform.position - hit.point).magnitude;
 					Player.Instance.Message_NewEffect(effect);
 					StartCoroutine(DeActivate());
@@ -88,14 +88,14 @@ public class LineBarrier : Enemy {
 			elapsedTime += Time.deltaTime;
 			yield return 0;
 		}
-		bussy = false;
+		busy = false;
 		activated = false;
 	}
 
 	
 	protected override void Message_Smashed () {
 		if (activated) {
-			bussy = true;
+			busy = true;
 			StartCoroutine(DeActivate());
 		} 
 		base.Message_Smashed();

@@ -22,7 +22,7 @@ public class Player : GameEntity {
 	states state = states.tracing;
 	bool tracingRoute;
 	int energyLeft;
-	int ENERYGY_BONUS = 5;
+	int ENERGY_BONUS = 5;
 	float INVULNERABLE_TIME=8;
 	GameObject lastCell;
 
@@ -178,7 +178,7 @@ public class Player : GameEntity {
 		Collider[] overlapped = Physics.OverlapSphere (cell.transform.position, 0.5f,targetsLayer);
 		foreach (Collider col in overlapped) {
 			if (col.tag == "EnergyBonus" && bonusInTrace.Contains(col)) {
-				energyLeft -= ENERYGY_BONUS;
+				energyLeft -= ENERGY_BONUS;
 				bonusInTrace.Remove(col);
 			}
 		}
@@ -193,7 +193,7 @@ public class Player : GameEntity {
 		Collider[] overlapped = Physics.OverlapSphere (myPosition, 0.5f,targetsLayer);
 		foreach (Collider col in overlapped) {
 			if (col.tag == "EnergyBonus" && !bonusInTrace.Contains(col)) {
-				energyLeft += ENERYGY_BONUS;
+				energyLeft += ENERGY_BONUS;
 				bonusInTrace.Add(col);
 			}
 		}

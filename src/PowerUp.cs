@@ -13,7 +13,7 @@ public class PowerUp : Target {
 	public MeshRenderer timer;
 	private bool taken;
 
-	public delegate void PowerUpTaken(GameObject placedCell, PowerUp.PowerupKind powUpColor);
+	public delegate void PowerUpTaken(GameObject placedCell, PowerUp.PowerupKind kind);
 	public static event PowerUpTaken onPowerUpTaken;
 	public delegate void BombActivated(Vector3 position);
 	public static event BombActivated onBombActivated;

@@ -107,7 +107,7 @@ public class Target : GameEntity {
 
     protected IEnumerator Generate () {
         myTransform.position = placedCell.transform.position;
-        yield return StartCoroutine(LinnearScale());
+        yield return StartCoroutine(LinearScale());
         if(completed){
             Configure();
         }
