@@ -229,7 +229,6 @@ public class Cell : MonoBehaviour
             yield return 0;
         }
 
-        var baseColor = _pathMarkerRenderer.material.GetColor("_EmisColor");
         float elapsedTime = 0f;
         float tweenTime = 0.25f;
 

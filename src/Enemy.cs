@@ -49,7 +49,7 @@ public class Enemy : Target {
 		{
 			if (brother.name == "Shield")
 			{
-				brother.RotateAround(Vector3.forward, angle * Mathf.PI / 180 );
+				brother.RotateAround(Vector3.forward, angle * Mathf.Deg2Rad);
 			}
 		}
 	}

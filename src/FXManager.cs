@@ -40,7 +40,6 @@ public class FXManager : MonoBehaviour
 
         rhombusArray = new Transform[10];
         var pos = new Vector3(0, 0, -1000);
-        var color = Color.white;
 
         for (int i = 0; i < enemyParticlesArray.Length; i++)
         {
@@ -165,14 +164,12 @@ public class FXManager : MonoBehaviour
     ParticlesController takeNext(ParticlesController[] array,ref int index) 
     {
         index = (index + 1) % array.Length;
-        var p = array[index];
-        return p;
+        return array[index];
     }
 
     void onEnemySmashed(int points, GameObject placedCell, Enemy.Actions action, bool bombExploded,Color c)
     {
-        var p = takeNext(enemyParticlesArray,ref enemyParticleIndex);
-        p.playAt(placedCell.transform.position,c);    
+        takeNext(enemyParticlesArray,ref enemyParticleIndex).playAt(placedCell.transform.position,c);    
     }
 
     void onShieldExplodes(Vector3 pos,Vector3 forward)

@@ -77,12 +77,10 @@ public class FreeTweening : MonoBehaviour {
 	}
 	
 	public static Vector3 PointThroughQuadraticBezier(Vector3 p0, Vector3 p1, Vector3 p2, float t) {
-		Vector3 p = (1 - t) * (1 - t) * p0 + 2 * (1 - t) * t * p1 + t * t * p2;
-		return p;
+		return (1 - t) * (1 - t) * p0 + 2 * (1 - t) * t * p1 + t * t * p2;
 	}
 	
 	public static Vector3 PointThroughCubicBezier(Vector3 p0, Vector3 p1, Vector3 p2, Vector3 p3, float t) {
-		Vector3 p = (1 - t) * (1 - t) * (1 - t) * p0 + 3 * (1 - t) * (1 - t) * t * p1 + 3 * (1 - t) * t * t * p2 + t * t * t * p3;
-		return p;
+		return (1 - t) * (1 - t) * (1 - t) * p0 + 3 * (1 - t) * (1 - t) * t * p1 + 3 * (1 - t) * t * t * p2 + t * t * t * p3;
 	}
 }

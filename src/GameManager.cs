@@ -43,7 +43,8 @@ public class GameManager : MonoBehaviour {
 	public int multiplier;
 	private bool hitWhileMoving;
 	public Transform ScoreIndicator;
-	public Texture2D fullScoreTexture;private bool highscoreBroken;
+	public Texture2D fullScoreTexture;
+	private bool highscoreBroken;
 	public ParticleSystem scoreBrokenParticles;
 	
 	public static GameManager Instance { 
@@ -126,7 +127,7 @@ public class GameManager : MonoBehaviour {
 			onNewHighscoreInGame();
 		}
 		
-		float ratio = (float)score / (float)highscore;
+		float ratio = (float)score / highscore;
 		ScoreIndicator.renderer.material.SetFloat("_Cutoff", 1 - ratio);
 	}
 	

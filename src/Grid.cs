@@ -80,7 +80,7 @@ public class Grid : MonoBehaviour {
 	}
 	
 	public void Enlarge () {
-		if ((float)width / (float)height > 1.6f) {
+		if ((float)width / height > 1.6f) {
 			StartCoroutine(GenerateRow(height));
 			height++;
 		} else {
